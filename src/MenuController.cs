@@ -14,6 +14,8 @@ public class MenuController : MonoBehaviour
 
     public float fadeTime = 0.2f;
 
+    private const string STORE_URL = "https://play.google.com/store/apps/details?id=com.valreren.fidgetspinnergame";
+
     private void Awake()
     {
         // Writes the icon file that Share attaches, so it exists before any share.
@@ -79,12 +81,13 @@ public class MenuController : MonoBehaviour
     public void Share()
     {
         // The path must match the file written by PrepareImage.
-        ShareController.ShareImage(Application.persistentDataPath + "/icon.png", "Subjectttt", "Share game to friends", "Try fight me in best fidget spinner game! https://play.google.com/store/apps/details?id=com.valreren.fidgetspinnergame");
+        ShareController.ShareImage(Application.persistentDataPath + "/icon.png", "Subjectttt", "Share game to friends", "Try fight me in best fidget spinner game! " + STORE_URL);
     }
 
     public void Rate()
     {
-
+        // Opens the game's store page, the one that Share's message links to.
+        Application.OpenURL(STORE_URL);
     }
 
     public void GoToURL(string url)
