@@ -34,9 +34,14 @@ public class ShareController : MonoBehaviour
         intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TITLE"), title);
         intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), message);
 
-        AndroidJavaClass uriClass = new AndroidJavaClass("android.net.Uri");
+        AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+        AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
+
+        // Android 7.0 and newer refuse a file:// uri in an intent, so the file goes out as a content://
+        // uri of the FileProvider declared in Plugins/Android, which the receiver is granted to read.
+        AndroidJavaClass uriClass = new AndroidJavaClass("androidx.core.content.FileProvider");
         AndroidJavaObject fileObject = new AndroidJavaObject("java.io.File", imageFileName);
-        AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("fromFile", fileObject);
+        AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("getUriForFile", currentActivity, Application.identifier + ".fileprovider", fileObject);
 
         bool fileExist = fileObject.Call<bool>("exists");
         Debug.Log("File exist : " + fileExist);
@@ -45,12 +50,11 @@ public class ShareController : MonoBehaviour
         if (fileExist)
         {
             intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uriObject);
+            intentObject.Call<AndroidJavaObject>("addFlags", intentClass.GetStatic<int>("FLAG_GRANT_READ_URI_PERMISSION"));
         }
 
-        AndroidJavaClass unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         // The intent is started from Unity's current activity, which opens the system share
         // chooser.
-        AndroidJavaObject currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");
         currentActivity.Call("startActivity", intentObject);
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's Android bridge (AndroidJavaObject, AndroidJavaClass), a device stand-in for
 // the calls that sharing makes: intents keep what they are given, java.io.File checks the real file,
-// and the current activity prints the share sheet that would open.
+// and the current activity, as on Android 7.0 and newer, refuses an intent that carries a file://
+// uri, else prints the share sheet that would open.
 using System.Collections.Generic;
 using System.IO;
 
@@ -20,9 +21,13 @@ namespace UnityEngine
             this.args = args;
         }
 
-        /// <summary>Intent's ACTION_ and EXTRA_ names with Android's values, and UnityPlayer.currentActivity.</summary>
+        /// <summary>Intent's ACTION_, EXTRA_ and FLAG_GRANT_READ_URI_PERMISSION with Android's values, and UnityPlayer.currentActivity.</summary>
         public T GetStatic<T>(string field)
         {
+            if (field == "FLAG_GRANT_READ_URI_PERMISSION")
+            {
+                return (T)(object)1;
+            }
             if (field == "currentActivity")
             {
                 return (T)(object)new AndroidJavaObject("android.app.Activity");
@@ -30,13 +35,13 @@ namespace UnityEngine
             return (T)(object)(field.StartsWith("EXTRA_") ? "android.intent.extra." + field.Substring(6) : "android.intent.action." + field.Substring(7));
         }
 
-        /// <summary>Uri.fromFile: a file:// uri of the file's path.</summary>
+        /// <summary>FileProvider.getUriForFile(context, authority, file): a content:// uri of the file's name under the "share" root.</summary>
         public T CallStatic<T>(string method, params object[] args)
         {
-            return (T)(object)new AndroidJavaObject("android.net.Uri", "file://" + ((AndroidJavaObject)args[0]).args[0]);
+            return (T)(object)new AndroidJavaObject("android.net.Uri", "content://" + args[1] + "/share/" + Path.GetFileName((string)((AndroidJavaObject)args[2]).args[0]));
         }
 
-        /// <summary>java.io.File's exists, and an Intent's setters, which return the intent.</summary>
+        /// <summary>java.io.File's exists, and an Intent's setters and addFlags, which return the intent.</summary>
         public T Call<T>(string method, params object[] args)
         {
             switch (method)
@@ -52,6 +57,9 @@ namespace UnityEngine
                 case "putExtra":
                     extras.Add("\n  " + args[0] + ": " + args[1]);
                     break;
+                case "addFlags":
+                    extras.Add("\n  flags: " + args[0]);
+                    break;
             }
             return (T)(object)this;
         }
@@ -60,6 +68,10 @@ namespace UnityEngine
         public void Call(string method, params object[] args)
         {
             var intent = (AndroidJavaObject)args[0];
+            if (string.Concat(intent.extras).Contains(": file://"))
+            {
+                throw new System.Exception("android.os.FileUriExposedException: a file:// uri exposed beyond app through Intent");
+            }
             Debug.Log("Share sheet opens: " + intent.action + ", " + intent.type + string.Concat(intent.extras));
         }
 

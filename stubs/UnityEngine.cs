@@ -264,6 +264,9 @@ namespace UnityEngine
         /// <summary>A folder beside the program, made on first use.</summary>
         public static string persistentDataPath => Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "persistent")).FullName;
 
+        /// <summary>The player settings' package name, the one in the game's store URL.</summary>
+        public static string identifier => "com.valreren.fidgetspinnergame";
+
         /// <summary>Prints the URL that the device would open.</summary>
         public static void OpenURL(string url) => Console.WriteLine("Opens " + url);
     }

@@ -165,7 +165,7 @@ public class Jobs : Fresh
         host.menu.Share();
         Assert.Contains("Share sheet opens: android.intent.action.SEND, image/*\n  android.intent.extra.SUBJECT: Subjectttt\n  android.intent.extra.TITLE: Share game to friends\n"
             + "  android.intent.extra.TEXT: Try fight me in best fidget spinner game! https://play.google.com/store/apps/details?id=com.valreren.fidgetspinnergame\n"
-            + "  android.intent.extra.STREAM: file://" + Application.persistentDataPath + "/icon.png", output.ToString());
+            + "  android.intent.extra.STREAM: content://com.valreren.fidgetspinnergame.fileprovider/share/icon.png\n  flags: 1", output.ToString());
         File.Delete(Application.persistentDataPath + "/icon.png");
         output.GetStringBuilder().Clear();
         host.menu.Share();
