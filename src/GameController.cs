@@ -323,7 +323,7 @@ public class GameController : MonoBehaviour
             if (turn >= TURNS_TO_TIME_BONUS)
             {
                 turn -= TURNS_TO_TIME_BONUS;
-                time += 5.0f;
+                time += TIME_BONUS;
 
                 // Stops any running bonus fade so a new bonus shows again from the start.
                 timeBonusGroup.DOKill(false);
