@@ -39,9 +39,9 @@ public class ShareController : MonoBehaviour
 
         // Android 7.0 and newer refuse a file:// uri in an intent, so the file goes out as a content://
         // uri of the FileProvider declared in Plugins/Android, which the receiver is granted to read.
-        AndroidJavaClass uriClass = new AndroidJavaClass("androidx.core.content.FileProvider");
+        AndroidJavaClass fileProviderClass = new AndroidJavaClass("androidx.core.content.FileProvider");
         AndroidJavaObject fileObject = new AndroidJavaObject("java.io.File", imageFileName);
-        AndroidJavaObject uriObject = uriClass.CallStatic<AndroidJavaObject>("getUriForFile", currentActivity, Application.identifier + ".fileprovider", fileObject);
+        AndroidJavaObject uriObject = fileProviderClass.CallStatic<AndroidJavaObject>("getUriForFile", currentActivity, Application.identifier + ".fileprovider", fileObject);
 
         bool fileExist = fileObject.Call<bool>("exists");
         Debug.Log("File exist : " + fileExist);
